@@ -1,5 +1,4 @@
 using BririDor.Models;
-using BririDor.Views.Popups;
 using Newtonsoft.Json;
 using PCLStorage;
 using Plugin.Connectivity;
