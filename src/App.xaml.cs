@@ -84,7 +84,7 @@ namespace BririDor
 
         public static bool UsuarioDeveLogar()
         {
-            return false;
+            return AppConstants.EXIGE_LOGIN && DBContract.NewInstance().ObterChavesUsuario().Count == 0;
         }
 
         /// <summary>

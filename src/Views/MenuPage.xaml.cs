@@ -110,6 +110,17 @@ namespace BririDor.Views
                 });
             }
 
+            if (AppConstants.EXIGE_LOGIN)
+            {
+                itens.Add(new MasterPageItem()
+                {
+                    Titulo = "Sair",
+                    TargetType = TipoMenuItem.Sair,
+                    DisplayIcon = false,
+                    CorTexto = Color.FromHex("414141")
+                });
+            }
+
             return itens;
 
         }
