@@ -178,12 +178,17 @@ public static class Program
             saida.Add(string.Join("   ", new[] { (alerta.Cancel, false), (alerta.Accept, true) }
                 .Where(b => b.Item1 != null).Select(b => Tocavel(b.Item1, () => Telefone.Responder(b.Item2)))));
         }
+        else if (PopupNavigation.PopupStack.Count > 0)
+        {
+            saida.Add("== popup");
+            DesenharView(PopupNavigation.PopupStack.Last().Content, saida, Tocavel);
+        }
         else
         {
             var paginas = Telefone.PaginasVisiveis();
             var ultima = paginas.Last();
             var navegacao = paginas.OfType<NavigationPage>().LastOrDefault();
-            saida.Add("== " + (PopupNavigation.PopupStack.Count > 0 ? "popup" : ultima.Title ?? paginas.Select(p => p.Title).LastOrDefault(t => t != null))
+            saida.Add("== " + (ultima.Title ?? paginas.Select(p => p.Title).LastOrDefault(t => t != null))
                 + (navegacao != null && navegacao.Navigation.NavigationStack.Count > 1 ? "   (back: voltar)" : ""));
 
             var barra = paginas.Where(p => !(p is MasterDetailPage) && !(p is NavigationPage)).SelectMany(p => p.ToolbarItems).ToList();
