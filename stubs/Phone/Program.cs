@@ -134,7 +134,10 @@ public static class Program
         });
     }
 
-    static OSNotification Notificacao(string texto)
+    /// <summary>
+    /// A notification from "TITLE|MESSAGE|ID|URL"; empty fields are left out.
+    /// </summary>
+    public static OSNotification Notificacao(string texto)
     {
         var campos = (texto + "|||").Split('|').Select(c => c == "" ? null : c).ToArray();
         var notificacao = new OSNotification();

@@ -85,7 +85,7 @@ namespace BririDor.Tests
         {
             var app = IniciarAppComAbas();
 
-            OneSignal.Current.NotificationOpened(TrabalhosTests.Notificacao("Site", "Novidade", "201", "http://www.cozinhasaudavel.example/sobre"));
+            OneSignal.Current.NotificationOpened(Program.Notificacao("Site|Novidade|201|http://www.cozinhasaudavel.example/sobre"));
             Aguardar(() => Telefone.Alertas.Count == 1);
             NaTela(() => Telefone.Responder(true));
 
@@ -99,7 +99,7 @@ namespace BririDor.Tests
             var app = IniciarApp();
             NaTela(() => app.SendSleep());
 
-            OneSignal.Current.NotificationReceived(TrabalhosTests.Notificacao("Oi", "Mensagem", null, null));
+            OneSignal.Current.NotificationReceived(Program.Notificacao("Oi|Mensagem||"));
             Telefone.AguardarTela();
 
             Assert.Empty(Telefone.Alertas);

@@ -4,7 +4,6 @@ using BririDor.DataAccess;
 using BririDor.Models;
 using BririDor.Views;
 using Com.OneSignal;
-using Com.OneSignal.Abstractions;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xunit;
@@ -42,19 +41,6 @@ namespace BririDor.Tests
             var menu = (MenuPage)((RootPage)app.MainPage).Master;
             Aguardar(() => menu.LvMenuItens.ItemsSource != null);
             return (IEnumerable<MasterPageItem>)menu.LvMenuItens.ItemsSource;
-        }
-
-        internal static OSNotification Notificacao(string titulo, string mensagem, string id, string url)
-        {
-            var notificacao = new OSNotification();
-            notificacao.payload.title = titulo;
-            notificacao.payload.body = mensagem;
-            notificacao.payload.launchURL = url;
-            if (id != null)
-            {
-                notificacao.payload.additionalData = new Dictionary<string, object> { ["id"] = id };
-            }
-            return notificacao;
         }
 
         [Fact]
@@ -214,18 +200,18 @@ namespace BririDor.Tests
         {
             var app = IniciarAppComAbas();
 
-            OneSignal.Current.NotificationReceived(Notificacao("Oi", "Só uma mensagem", null, null));
+            OneSignal.Current.NotificationReceived(Program.Notificacao("Oi|Só uma mensagem||"));
             Aguardar(() => Telefone.Alertas.Count == 1);
             Assert.Equal("Oi", Telefone.Alertas[0].Title);
             NaTela(() => Telefone.Responder(false));
 
-            OneSignal.Current.NotificationOpened(Notificacao("Nova receita", "Veja", "201", null));
+            OneSignal.Current.NotificationOpened(Program.Notificacao("Nova receita|Veja|201|"));
             Aguardar(() => Telefone.Alertas.Count == 1);
             NaTela(() => Telefone.Responder(true));
             Aguardar(() => Home(app).Navigation.NavigationStack.Last() is DetalhesPage);
             Assert.EndsWith("/conteudo/201?", ((UrlWebViewSource)Achar<WebView>(Home(app).Navigation.NavigationStack.Last()).Source).Url);
 
-            OneSignal.Current.NotificationReceived(Notificacao("Site", "Novidade", null, "http://www.cozinhasaudavel.example/sobre"));
+            OneSignal.Current.NotificationReceived(Program.Notificacao("Site|Novidade||http://www.cozinhasaudavel.example/sobre"));
             Aguardar(() => Telefone.Alertas.Count == 1);
             NaTela(() => Telefone.Responder(true));
             Aguardar(() => Telefone.EnderecosAbertos.Contains("http://www.cozinhasaudavel.example/sobre"));
