@@ -16,8 +16,6 @@ namespace BririDor.Tests
     /// </summary>
     public class RegrasTests : TesteDoApp
     {
-        static DBContract DB => DBContract.NewInstance();
-
         [Fact]
         public async Task WebService_PedeAPaginaATagEABusca_ENuloQuandoARespostaNaoELista()
         {

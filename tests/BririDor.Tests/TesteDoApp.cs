@@ -34,6 +34,8 @@ namespace BririDor.Tests
             return new WebProxy(site.Urls.First());
         });
 
+        private protected static DBContract DB => DBContract.NewInstance();
+
         protected TesteDoApp()
         {
             HttpClient.DefaultProxy = proxyDoSite.Value;

@@ -15,8 +15,6 @@ namespace BririDor.Tests
     /// </summary>
     public class TrabalhosTests : TesteDoApp
     {
-        static DBContract DB => DBContract.NewInstance();
-
         static IList<Item> ItensDaLista(ListView lista) => lista?.ItemsSource as IList<Item> ?? new List<Item>();
 
         static ListView ListaDaAba(HomePage home, int aba)
