@@ -29,7 +29,7 @@ namespace BririDor
         public const string URL_NOTIFICACOES = "http://www.cozinhasaudavel.example?altTemplate=ListaConteudo&idConteudo=";
 
         // Autenticação
-        public const string URL_LOGIN = "http://sistema.portal.example/WebAPI/UserApp/Login";
+        public const string URL_LOGIN = "https://sistema.portal.example/WebAPI/UserApp/Login";
         /// <summary>
         /// When false, the login address above is configured but sign-in is not required.
         /// </summary>

@@ -47,12 +47,17 @@ namespace BririDor.Views
         private async Task CarregarAbas()
         {
             string jsonString = await NetUtils.GetString("http://www.cozinhafacil.example/?altTemplate=AbasDoApp");
-            List<AbaApp> abas = JsonConvert.DeserializeObject<List<AbaApp>>(jsonString);
-            // A response that deserializes to null shows the connection error page instead of any
-            // tabs, favourites or search.
+            List<AbaApp> abas = null;
+            try
+            {
+                abas = JsonConvert.DeserializeObject<List<AbaApp>>(jsonString);
+            }
+            catch (JsonException) { }
+            // A response that is not valid JSON or deserializes to null shows the connection error
+            // page instead of any tabs, favourites or search.
             if (abas == null)
             {
-                Children.Add(new ErroConexaoPage());
+                Device.BeginInvokeOnMainThread(() => Children.Add(new ErroConexaoPage()));
                 return;
             }
 

@@ -28,7 +28,7 @@ namespace BririDor.Views
             btEntrar.IsEnabled = false;
             string mensagemErro = "Falha ao autenticar usuário. Verifique seu login e senha, e tente novamente.";
             var args = new { Login = etLogin.Text, Senha = etSenha.Text };
-            var retorno = await NetUtils.PostModel("http://sistema.example/WebAPI/UserApp/Login", args);
+            var retorno = await NetUtils.PostModel("https://sistema.example/WebAPI/UserApp/Login", args);
             if (!string.IsNullOrWhiteSpace(retorno))
             {
                 JObject login = JObject.Parse(retorno);

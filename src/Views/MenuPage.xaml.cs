@@ -64,8 +64,7 @@ namespace BririDor.Views
             });
 
             // Loading runs on a background thread so the constructor returns before the request
-            // finishes; the list stays empty until then. If the request or parsing throws, the
-            // exception stays inside this task and the list is never filled, not even with Home.
+            // finishes; the list stays empty until then.
             Task.Run(async () =>
             {
                 var itens = await CarregarItensMenu();
@@ -90,8 +89,14 @@ namespace BririDor.Views
             });
 
             var json = await NetUtils.GetString(@"http://www.menu-source.example/?altTemplate=MenuLateral");
-            // A JSON body of "null" yields a null list, and the loop below then throws.
-            var lstResultado = JsonConvert.DeserializeObject<List<ResultadoMenu>>(json);
+            // A failed request, a body of "null" or one that is not valid JSON leaves the site's
+            // entries out, so the menu still holds Home.
+            var lstResultado = new List<ResultadoMenu>();
+            try
+            {
+                lstResultado = JsonConvert.DeserializeObject<List<ResultadoMenu>>(json) ?? lstResultado;
+            }
+            catch (JsonException) { }
 
             foreach (var resultadoItem in lstResultado)
             {

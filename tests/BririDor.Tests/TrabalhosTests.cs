@@ -59,12 +59,21 @@ namespace BririDor.Tests
             Assert.Equal(new[] { "Receitas", "Saladas", "Artigos", AppConstants.NOME_ABA_FAVORITOS }, home.Children.Select(c => c.Title));
             Assert.Equal("Buscar", home.ToolbarItems[0].Text);
 
-            // Nothing listens on this port: the site is unreachable.
+            // Nothing listens on this port: the site is unreachable. The error page comes on the UI
+            // thread, and the side menu still holds Home.
             System.Net.Http.HttpClient.DefaultProxy = new System.Net.WebProxy("http://127.0.0.1:9");
-            var app = IniciarApp();
+            App app = null;
+            bool erroNaTela = false;
+            NaTela(() =>
+            {
+                app = new App();
+                app.DescendantAdded += (s, e) => erroNaTela |= e.Element is ErroConexaoPage && !Device.IsInvokeRequired;
+                app.SendStart();
+            });
             home = Home(app);
-            Aguardar(() => home.Children.Count == 1);
-            var erro = Assert.IsType<ErroConexaoPage>(home.Children[0]);
+            Aguardar(() => erroNaTela);
+            var erro = Assert.IsType<ErroConexaoPage>(home.Children.Single());
+            Assert.Equal(new[] { "Home" }, EntradasDoMenu(app).Select(e => e.Titulo));
             var rootAnterior = app.MainPage;
 
             NaTela(() => Achar<Button>(erro).SendClicked());
