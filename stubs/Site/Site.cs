@@ -1,6 +1,6 @@
 // Stand-in for the app's web site and its login API (the hosts under .example that the app's code
 // names), which can't be had here. It listens on 127.0.0.1 as an HTTP proxy: the phone and the tests
-// point http_proxy at it, so each request arrives in absolute form and is answered by its path and
+// point their proxy at it, so each request arrives in absolute form and is answered by its path and
 // query, whatever the host. The login API is reached over https: a CONNECT is tunnelled to the site's
 // TLS side, whose certificate for sistema.example sits in the user's certificate store, trusted there as
 // the phone trusts the real one. Everything it serves is computed from site.json.

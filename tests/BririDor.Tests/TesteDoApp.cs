@@ -58,14 +58,16 @@ namespace BririDor.Tests
         }
 
         /// <summary>
-        /// Starts the app as the phone does: new App() on the UI thread, then Start.
+        /// Starts the app as the phone does: new App() on the UI thread, then Start; antesDoInicio
+        /// runs between the two.
         /// </summary>
-        protected static App IniciarApp()
+        protected static App IniciarApp(Action<App> antesDoInicio = null)
         {
             App app = null;
             NaTela(() =>
             {
                 app = new App();
+                antesDoInicio?.Invoke(app);
                 app.SendStart();
             });
             return app;

@@ -62,14 +62,8 @@ namespace BririDor.Tests
             // Nothing listens on this port: the site is unreachable. The error page comes on the UI
             // thread, and the side menu still holds Home.
             System.Net.Http.HttpClient.DefaultProxy = new System.Net.WebProxy("http://127.0.0.1:9");
-            App app = null;
             bool erroNaTela = false;
-            NaTela(() =>
-            {
-                app = new App();
-                app.DescendantAdded += (s, e) => erroNaTela |= e.Element is ErroConexaoPage && !Device.IsInvokeRequired;
-                app.SendStart();
-            });
+            var app = IniciarApp(a => a.DescendantAdded += (s, e) => erroNaTela |= e.Element is ErroConexaoPage && !Device.IsInvokeRequired);
             home = Home(app);
             Aguardar(() => erroNaTela);
             var erro = Assert.IsType<ErroConexaoPage>(home.Children.Single());
