@@ -75,7 +75,7 @@ namespace BririDor
             }
 
             // Config OneSignal
-            OneSignal.Current.StartInit("YOUR_ONESIGNAL_APP_ID")
+            OneSignal.Current.StartInit(AppConstants.ONESIGNAL_APP_ID)
                          .HandleNotificationReceived(HandlerNotificacaoRecebida)
                          .HandleNotificationOpened(HandlerNotificacaoAberta)
                          .InFocusDisplaying(OSInFocusDisplayOption.None)
@@ -103,10 +103,10 @@ namespace BririDor
 
             DBContract dbContract = DBContract.NewInstance();
 
-            var titulo = dbContract.BuscarValorChave("TituloNotificacao");
-            var mensagem = dbContract.BuscarValorChave("MensagemNotificacao");
-            var url = dbContract.BuscarValorChave("URLNotificacao");
-            var itemId = dbContract.BuscarValorChave("IdItemNotificacao");
+            var titulo = dbContract.BuscarValorChave(AppConstants.CHAVE_TITULO_NOTIFICACAO);
+            var mensagem = dbContract.BuscarValorChave(AppConstants.CHAVE_MENSAGEM_NOTIFICACAO);
+            var url = dbContract.BuscarValorChave(AppConstants.CHAVE_URL_NOTIFICACAO);
+            var itemId = dbContract.BuscarValorChave(AppConstants.CHAVE_ID_ITEM_NOTIFICACAO);
 
             // A missing title and message means no notification is pending.
             if ((titulo == null) && (mensagem == null))
@@ -115,13 +115,13 @@ namespace BririDor
             }
 
             // Assim como recebi as informacaoes limpa as mesmas
-            dbContract.ApagarChaveValor("TituloNotificacao");
+            dbContract.ApagarChaveValor(AppConstants.CHAVE_TITULO_NOTIFICACAO);
             // The keys are deleted before any dialog is queued. Both the received and opened
             // handlers can run this method for one notification, and whichever call comes second
             // finds nothing and returns at the null check.
-            dbContract.ApagarChaveValor("MensagemNotificacao");
-            dbContract.ApagarChaveValor("URLNotificacao");
-            dbContract.ApagarChaveValor("IdItemNotificacao");
+            dbContract.ApagarChaveValor(AppConstants.CHAVE_MENSAGEM_NOTIFICACAO);
+            dbContract.ApagarChaveValor(AppConstants.CHAVE_URL_NOTIFICACAO);
+            dbContract.ApagarChaveValor(AppConstants.CHAVE_ID_ITEM_NOTIFICACAO);
 
             // Verificar se a notificacao era de um item ou apenas uma mensagem informal
             if (itemId == null && url == null)
@@ -216,7 +216,7 @@ namespace BririDor
         {
             // Convert.ToBoolean accepts only "True" or "False" text, ignoring case. Once the value
             // is true, starts are no longer counted.
-            var avaliouApp = DBContract.NewInstance().BuscarValorChave("AppJaAvaliado")?.Valor;
+            var avaliouApp = DBContract.NewInstance().BuscarValorChave(AppConstants.CHAVE_APP_JA_AVALIADO)?.Valor;
 
             if (!string.IsNullOrWhiteSpace(avaliouApp) && (Convert.ToBoolean(avaliouApp) == true))
             {
@@ -281,12 +281,12 @@ namespace BririDor
                 // Guardar encaminhamento
                 dbContract.InserirOuSubstituirModeloIndividual(new ChaveValor()
                 {
-                    Chave = "TituloNotificacao",
+                    Chave = AppConstants.CHAVE_TITULO_NOTIFICACAO,
                     Valor = notification.payload.title
                 });
                 dbContract.InserirOuSubstituirModeloIndividual(new ChaveValor()
                 {
-                    Chave = "MensagemNotificacao",
+                    Chave = AppConstants.CHAVE_MENSAGEM_NOTIFICACAO,
                     Valor = notification.payload.body
                 });
 
@@ -297,7 +297,7 @@ namespace BririDor
 
                     dbContract.InserirOuSubstituirModeloIndividual(new ChaveValor()
                     {
-                        Chave = "IdItemNotificacao",
+                        Chave = AppConstants.CHAVE_ID_ITEM_NOTIFICACAO,
                         Valor = itemId,
                         Tipo = TipoChave.ControleInterno
                     });
@@ -311,7 +311,7 @@ namespace BririDor
                     {
                         dbContract.InserirOuSubstituirModeloIndividual(new ChaveValor()
                         {
-                            Chave = "URLNotificacao",
+                            Chave = AppConstants.CHAVE_URL_NOTIFICACAO,
                             Valor = notification.payload.launchURL
                         });
                     }
@@ -340,12 +340,12 @@ namespace BririDor
                 // Guardar encaminhamento
                 dbContract.InserirOuSubstituirModeloIndividual(new ChaveValor()
                 {
-                    Chave = "TituloNotificacao",
+                    Chave = AppConstants.CHAVE_TITULO_NOTIFICACAO,
                     Valor = result.notification.payload.title
                 });
                 dbContract.InserirOuSubstituirModeloIndividual(new ChaveValor()
                 {
-                    Chave = "MensagemNotificacao",
+                    Chave = AppConstants.CHAVE_MENSAGEM_NOTIFICACAO,
                     Valor = result.notification.payload.body
                 });
 
@@ -356,7 +356,7 @@ namespace BririDor
 
                     dbContract.InserirOuSubstituirModeloIndividual(new ChaveValor()
                     {
-                        Chave = "IdItemNotificacao",
+                        Chave = AppConstants.CHAVE_ID_ITEM_NOTIFICACAO,
                         Valor = itemId,
                         Tipo = TipoChave.ControleInterno
                     });
@@ -368,7 +368,7 @@ namespace BririDor
                     {
                         dbContract.InserirOuSubstituirModeloIndividual(new ChaveValor()
                         {
-                            Chave = "URLNotificacao",
+                            Chave = AppConstants.CHAVE_URL_NOTIFICACAO,
                             Valor = result.notification.payload.launchURL
                         });
                     }

@@ -150,7 +150,7 @@ namespace BririDor.Views
                     ConfigurarToolbar(item);
 
                     // Notificar a tela de Favoritos para atualizar a lista
-                    MessagingCenter.Send<App>(App.CurrentApp, "AtualizarListagemFavoritos");
+                    MessagingCenter.Send<App>(App.CurrentApp, AppConstants.MENSAGEM_ATUALIZAR_LISTAGEM_FAVORITOS);
                 }));
             }
             else
@@ -164,7 +164,7 @@ namespace BririDor.Views
                     ConfigurarToolbar(item);
 
                     // Notificar a tela de Favoritos para atualizar a lista
-                    MessagingCenter.Send<App>(App.CurrentApp, "AtualizarListagemFavoritos");
+                    MessagingCenter.Send<App>(App.CurrentApp, AppConstants.MENSAGEM_ATUALIZAR_LISTAGEM_FAVORITOS);
                     
                 }));
             }

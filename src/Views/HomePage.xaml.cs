@@ -19,7 +19,7 @@ namespace BririDor.Views
         {
             InitializeComponent();
             Title = "Cozinha Fácil";
-            NavigationPage.SetBackButtonTitle(this, ""); // Fonte: http://stackoverflow.com/questions/26507760/hide-the-title-of-the-previous-page
+            NavigationPage.SetBackButtonTitle(this, AppConstants.TEXTO_VOLTAR); // Fonte: http://stackoverflow.com/questions/26507760/hide-the-title-of-the-previous-page
             if (!Plugin.Connectivity.CrossConnectivity.Current.IsConnected)
             {
                 Device.BeginInvokeOnMainThread(async () =>

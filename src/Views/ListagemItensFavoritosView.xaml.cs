@@ -32,7 +32,7 @@ namespace BririDor.Views
             Task.Run(() => CarregarConteudo());
 
             // Reloads the list whenever App publishes this message.
-            MessagingCenter.Subscribe<App>(this, "AtualizarListagemFavoritos", (s) =>
+            MessagingCenter.Subscribe<App>(this, AppConstants.MENSAGEM_ATUALIZAR_LISTAGEM_FAVORITOS, (s) =>
             {
                 RecarregarConteudo(null, null);
             });

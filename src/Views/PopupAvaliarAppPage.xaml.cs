@@ -41,13 +41,13 @@ namespace BririDor.Views
         {
             // "NÃO" stores true under the same key as "SIM", so declining counts as already rated;
             // only "MAIS TARDE" stores false.
-            DBContract.NewInstance().InserirOuSubstituirModeloIndividual(new ChaveValor() { Chave = "AppJaAvaliado", Valor = true.ToString(), Tipo = TipoChave.ControleInterno });
+            DBContract.NewInstance().InserirOuSubstituirModeloIndividual(new ChaveValor() { Chave = AppConstants.CHAVE_APP_JA_AVALIADO, Valor = true.ToString(), Tipo = TipoChave.ControleInterno });
             Navigation.PopPopupAsync();
         }
 
         private void btMaisTarde_Clicked(object sender, EventArgs e)
         {
-            DBContract.NewInstance().InserirOuSubstituirModeloIndividual(new ChaveValor() { Chave = "AppJaAvaliado", Valor = false.ToString(), Tipo = TipoChave.ControleInterno });
+            DBContract.NewInstance().InserirOuSubstituirModeloIndividual(new ChaveValor() { Chave = AppConstants.CHAVE_APP_JA_AVALIADO, Valor = false.ToString(), Tipo = TipoChave.ControleInterno });
             Navigation.PopPopupAsync();
         }
 
@@ -55,7 +55,7 @@ namespace BririDor.Views
         {
             // The answer is saved before the store opens, so it persists even if the URI fails to
             // open.
-            DBContract.NewInstance().InserirOuSubstituirModeloIndividual(new ChaveValor() { Chave = "AppJaAvaliado", Valor = true.ToString(), Tipo = TipoChave.ControleInterno });
+            DBContract.NewInstance().InserirOuSubstituirModeloIndividual(new ChaveValor() { Chave = AppConstants.CHAVE_APP_JA_AVALIADO, Valor = true.ToString(), Tipo = TipoChave.ControleInterno });
 
             // direcionando pra url
             switch (Device.RuntimePlatform)
