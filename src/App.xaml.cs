@@ -172,7 +172,7 @@ namespace BririDor
                     }
 
                     // Aguardar 500ms para respeitar a mesma ordem de aberturas de app x popup
-                    await Task.Delay(500).ContinueWith(Task =>
+                    await Task.Delay(500).ContinueWith(task =>
                     {
                         // The outer await only waits for the dialog to be queued. It does not wait
                         // for the user's answer or for the navigation.
@@ -218,7 +218,7 @@ namespace BririDor
             // is true, starts are no longer counted.
             var avaliouApp = DBContract.NewInstance().BuscarValorChave(AppConstants.CHAVE_APP_JA_AVALIADO)?.Valor;
 
-            if (!string.IsNullOrWhiteSpace(avaliouApp) && (Convert.ToBoolean(avaliouApp) == true))
+            if (!string.IsNullOrWhiteSpace(avaliouApp) && Convert.ToBoolean(avaliouApp))
             {
                 return;
             }

@@ -96,7 +96,7 @@ namespace BririDor.DataAccess
         {
             var itensDaBuscaQuery = _sqlconnection.Table<Item>().Where(i => i.Id == idItem);
             var item = itensDaBuscaQuery.FirstOrDefault();
-            return item != null ? true : false;
+            return item != null;
         }
 
         #endregion

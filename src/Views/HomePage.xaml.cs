@@ -65,7 +65,7 @@ namespace BririDor.Views
             string iconeFavoritos = null;
             switch (Device.RuntimePlatform)
             {
-                case "iOS":
+                case Device.iOS:
                     {
                         iconeFavoritos = "icone_aba_favoritos.png";
                         // ReplaceExisting clears the icons cached by any earlier load, so each run
@@ -92,7 +92,7 @@ namespace BririDor.Views
                                     // iconName.
                                     await folder.GetFileAsync(nomeArquivo1x);
                                 }
-                                catch (Exception ex)
+                                catch (Exception)
                                 {
                                     using (Stream fileHandler = await (await folder.CreateFileAsync(nomeArquivo1x, CreationCollisionOption.OpenIfExists)).OpenAsync(PCLStorage.FileAccess.ReadAndWrite))
                                     {
@@ -127,7 +127,7 @@ namespace BririDor.Views
                         }
                     }
                     break;
-                case "Android":
+                case Device.Android:
                     {
                         Device.BeginInvokeOnMainThread(() =>
                         {
