@@ -1,5 +1,4 @@
 using BririDor.Models;
-using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Net;
 using System.Threading.Tasks;
@@ -23,16 +22,7 @@ namespace BririDor.DataAccess
                 + "&tag=" + WebUtility.UrlEncode(tag)
                 + "&busca=" + WebUtility.UrlEncode(query);
 
-            string json = await NetUtils.GetString(url);
-
-            try
-            {
-                return JsonConvert.DeserializeObject<List<T>>(json);
-            }
-            catch (JsonException)
-            {
-                return null;
-            }
+            return await NetUtils.GetModel<List<T>>(url);
         }
     }
 }

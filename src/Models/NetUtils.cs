@@ -28,6 +28,22 @@ namespace BririDor.Models
         }
 
         /// <summary>
+        /// Reads the answer as JSON. A failed request, an empty body, "null" or a body that is not
+        /// valid JSON yields the default value.
+        /// </summary>
+        public static async Task<T> GetModel<T>(string url)
+        {
+            try
+            {
+                return JsonConvert.DeserializeObject<T>(await GetString(url));
+            }
+            catch (JsonException)
+            {
+                return default(T);
+            }
+        }
+
+        /// <summary>
         /// Both a non-success status and an exception yield an empty string.
         /// </summary>
         public static async Task<string> PostModel(string url, object model)

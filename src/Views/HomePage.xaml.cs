@@ -46,13 +46,7 @@ namespace BririDor.Views
 
         private async Task CarregarAbas()
         {
-            string jsonString = await NetUtils.GetString("http://www.cozinhafacil.example/?altTemplate=AbasDoApp");
-            List<AbaApp> abas = null;
-            try
-            {
-                abas = JsonConvert.DeserializeObject<List<AbaApp>>(jsonString);
-            }
-            catch (JsonException) { }
+            List<AbaApp> abas = await NetUtils.GetModel<List<AbaApp>>("http://www.cozinhafacil.example/?altTemplate=AbasDoApp");
             // A response that is not valid JSON or deserializes to null shows the connection error
             // page instead of any tabs, favourites or search.
             if (abas == null)

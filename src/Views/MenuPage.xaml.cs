@@ -88,15 +88,9 @@ namespace BririDor.Views
                 CorTexto = Color.FromHex("414141")
             });
 
-            var json = await NetUtils.GetString(@"http://www.menu-source.example/?altTemplate=MenuLateral");
             // A failed request, a body of "null" or one that is not valid JSON leaves the site's
             // entries out, so the menu still holds Home.
-            var lstResultado = new List<ResultadoMenu>();
-            try
-            {
-                lstResultado = JsonConvert.DeserializeObject<List<ResultadoMenu>>(json) ?? lstResultado;
-            }
-            catch (JsonException) { }
+            var lstResultado = await NetUtils.GetModel<List<ResultadoMenu>>(@"http://www.menu-source.example/?altTemplate=MenuLateral") ?? new List<ResultadoMenu>();
 
             foreach (var resultadoItem in lstResultado)
             {
